@@ -437,7 +437,7 @@ namespace Nornenia.UI {
                                 Color c;
                                 int selectionDelta;
                                 if (i == _highlightedIndex) {
-                                    c = AdjustColor(BackColor, -20);
+                                    c = Utils.AdjustColor(BackColor, -20);
                                     selectionDelta = 1;
                                 } else {
                                     selectionDelta = 0;
@@ -538,23 +538,6 @@ namespace Nornenia.UI {
                 _highlightedIndex = -1;
                 SelectedIndex = i;
             }
-        }
-
-        /// <summary>
-        /// Adds a to each RGB channel, clamped to 0..255; alpha is dropped to opaque.
-        /// </summary>
-        private Color AdjustColor(Color c, int a) {
-            if (a < 0) {
-                return Color.FromArgb(Math.Max(0, c.R + a),
-                    Math.Max(0, c.G + a),
-                    Math.Max(0, c.B + a));
-            }
-            if (a > 0) {
-                return Color.FromArgb(Math.Min(255, c.R + a),
-                    Math.Min(255, c.G + a),
-                    Math.Min(255, c.B + a));
-            }
-            return c;
         }
         #endregion
     }
