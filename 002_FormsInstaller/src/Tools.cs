@@ -140,7 +140,8 @@ namespace FormsInstaller
         {
             try
             {
-                return true;
+                // A form server is a folder path; it can be used when that folder can be reached.
+                return Directory.Exists(serverName);
             }
 
             catch (Exception ex)
