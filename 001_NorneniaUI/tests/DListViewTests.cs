@@ -188,7 +188,7 @@ namespace Nornenia.UI.Tests
 			list.Items[1].Selected = true;
 			Assert.Same(list.Items[1], list.FocusedItem);
 			list.Items.Remove(list.Items[1]);
-			Assert.Equal(0, list.SelectedItems.Count);
+			Assert.Equal("", list.Selected);
 			Assert.Null(list.FocusedItem);
 		}
 	}
