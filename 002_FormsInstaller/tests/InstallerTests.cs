@@ -3,8 +3,6 @@ using System.IO;
 using Microsoft.Win32;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace FormsInstaller.Tests
 {
     /// <summary>
