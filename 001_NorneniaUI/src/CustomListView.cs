@@ -88,6 +88,9 @@ namespace Nornenia.UI
 		private void SetPropertiesValue( CustomProperties cp, string value )
 		{
 			string[] values=value.Split(',');
+			int[] targets=new int[this.Columns.Count];
+			ColumnHeader[] columns=new ColumnHeader[this.Columns.Count];
+			int count=0;
 
 			for( int ndx=0; ndx<this.Columns.Count; ndx++ )
 			{
@@ -99,10 +102,18 @@ namespace Nornenia.UI
 						this.Columns[ndx].Width=v;
 					}
 					else if( CustomProperties.DisplayIndexes.Equals(cp) ) {
-						// Display indexes are assigned one column at a time, in Columns order.
-						this.Columns[ndx].DisplayIndex=v;
+						targets[count]=v;
+						columns[count++]=this.Columns[ndx];
 					}
 				}
+			}
+
+			// Display indexes are assigned in ascending order of their value, so each move leaves
+			// the columns already placed where they are.
+			Array.Sort(targets, columns, 0, count);
+			for( int ndx=0; ndx<count; ndx++ )
+			{
+				columns[ndx].DisplayIndex=targets[ndx];
 			}
 		
 		}

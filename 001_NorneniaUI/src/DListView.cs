@@ -541,9 +541,11 @@ namespace Nornenia.UI
 					{  //remove it from the selected collection
 						_selectedItems.RemoveAt(ndx);
 					}
-					// Deselecting any item clears the focus, even when a different item had it.
-					item=null;
-					_focusedItem=null;
+					// Deselecting the focused item clears the focus.
+					if(item==_focusedItem)
+					{
+						_focusedItem=null;
+					}
 				}
 			}
 			this.OnSelectedItemChanged();
@@ -912,6 +914,7 @@ namespace Nornenia.UI
 			{ //configure to be sorted
 				this._items.Sort();
 			}
+			this._selectedItems.Sort();
 			this.Invalidate();
 		}
 
@@ -1095,7 +1098,7 @@ namespace Nornenia.UI
 			}
 
 			// Ctrl+A selects all items inside one update, so the list is repainted once.
-			if(this._ctrlHeld && (keyData & Keys.A)==Keys.A)
+			if(this._ctrlHeld && (keyData & Keys.KeyCode)==Keys.A)
 			{
 				BeginUpdate();
 				for(int x=0; x<this._items.Count; x++)
@@ -1121,8 +1124,7 @@ namespace Nornenia.UI
 				case Keys.Right:
 					return true;
 				default:
-					// This bitwise test also matches other keys that share bits with A.
-					if(((keyData & Keys.A)==Keys.A))
+					if(((keyData & Keys.KeyCode)==Keys.A))
 					{
 						return true;
 					}

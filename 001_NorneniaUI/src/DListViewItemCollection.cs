@@ -189,15 +189,13 @@ namespace Nornenia.UI
 		/// <param name="value">The value to insert.</param>
 		protected override void OnInsertComplete(int index, object value)
 		{
-			// While the owner is Updating, inserts neither redraw nor sort. A batch added this way
-			// stays unsorted until Sort or a later insert runs outside Updating.
+			// Every insert requests a redraw and a new scroll size; while the owner is Updating
+			// the sort is left to EndUpdate.
 			base.OnInsertComplete(index, value);
 			((DListViewItem)value).DListView = _owner;
+			_owner.Item_RequestRedraw(true);
 			if (!_owner.Updating)
-			{
-				_owner.Item_RequestRedraw(true);
 				Sort();
-			}
 		}
 
 		/// <summary>

@@ -92,7 +92,7 @@ namespace Nornenia.UI
 		public int IndexOf(DListViewItem item)
 		{
 			// The binary search relies on the list staying sorted by item Index. Inserts made
-			// while the owner is Updating skip Sort.
+			// while the owner is Updating skip Sort; EndUpdate sorts them.
 			return InnerList.BinarySearch(item, _comparer);
 		}
 

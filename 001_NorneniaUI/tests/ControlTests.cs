@@ -89,6 +89,18 @@ namespace Nornenia.UI.Tests
 		}
 
 		[Fact]
+		public void StoredDisplayOrderIsRestored()
+		{
+			using (var list = new CustomListView { View = View.Details })
+			{
+				foreach (string name in new[] { "A", "B", "C", "D", "E" })
+					list.Columns.Add(name, 50);
+				list.DisplayIndexes = "2,3,1,0,4";
+				Assert.Equal("2,3,1,0,4", list.DisplayIndexes);
+			}
+		}
+
+		[Fact]
 		public void IndexConverterShowsNoneAndReadsBadTextAsMinusOne()
 		{
 			var converter = new IndexConverter();

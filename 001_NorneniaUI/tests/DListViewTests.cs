@@ -49,6 +49,10 @@ namespace Nornenia.UI.Tests
 				Message msg = new Message();
 				ProcessCmdKey(ref msg, keys);
 			}
+			public bool InputKey(Keys keys)
+			{
+				return IsInputKey(keys);
+			}
 			public void Hold(Keys modifier)
 			{
 				OnKeyDown(new KeyEventArgs(modifier));
@@ -128,7 +132,9 @@ namespace Nornenia.UI.Tests
 			Assert.Equal("b,d", list.Selected);
 			list.ClickRow(1, Keys.Control);
 			Assert.Equal("d", list.Selected);
-			Assert.Null(list.FocusedItem);
+			Assert.Same(list.Items[3], list.FocusedItem);
+			list.ClickRow(4, Keys.Shift);
+			Assert.Equal("d,e", list.Selected);
 
 			list.ClickRow(2);
 			list.ClickRow(4, Keys.Shift);
@@ -160,6 +166,46 @@ namespace Nornenia.UI.Tests
 			list.Hold(Keys.Control);
 			list.Press(Keys.Control | Keys.A);
 			Assert.Equal("a,b,c,d", list.Selected);
+		}
+
+		[Fact]
+		public void OnlyCtrlASelectsAll()
+		{
+			var list = new InputList("a", "b", "c") { Multiselect = true };
+			list.ClickRow(1);
+			list.Hold(Keys.Control);
+			list.Press(Keys.Control | Keys.S);
+			list.Press(Keys.Control | Keys.C);
+			Assert.Equal("b", list.Selected);
+			Assert.False(list.InputKey(Keys.Control | Keys.S));
+			Assert.True(list.InputKey(Keys.Control | Keys.A));
+		}
+
+		[Fact]
+		public void CtrlAKeepsTheSelectionInRowOrderForLaterDeselection()
+		{
+			var list = new InputList("a", "b", "c", "d") { Multiselect = true };
+			list.ClickRow(1);
+			list.Hold(Keys.Control);
+			list.Press(Keys.Control | Keys.A);
+			Assert.Equal("a,b,c,d", list.Selected);
+			list.ClickRow(1, Keys.Control);
+			Assert.Equal("a,c,d", list.Selected);
+		}
+
+		[Fact]
+		public void BatchAddedToAShownListIsLaidOutAndClickable()
+		{
+			var list = new InputList();
+			list.BeginUpdate();
+			list.Items.Add(new DListViewItem("a"));
+			list.Items.Add(new DListViewItem("b"));
+			list.Items.Add(new DListViewItem("c"));
+			list.EndUpdate();
+			JobTests.Paint(list).Dispose();
+			Assert.NotEqual(Size.Empty, list.AutoScrollMinSize);
+			list.ClickRow(1);
+			Assert.Equal("b", list.Selected);
 		}
 
 		[Fact]
