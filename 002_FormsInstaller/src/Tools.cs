@@ -37,8 +37,6 @@ namespace FormsInstaller
         /// <returns>Success (true/false)</returns>
         public static bool MyDeleteFile(string destPath, string fileName)
         {
-            // When the folder is missing, this returns false without touching _lastMessage, so the
-            // caller still sees the previous step's message.
             if (Directory.Exists(destPath))
             {
                 try
@@ -55,6 +53,7 @@ namespace FormsInstaller
                     return false;
                 }
             }
+            _lastMessage = "Failed to delete file: " + destPath + "\\" + fileName + " (folder not found)";
             return false;
 
         }

@@ -125,13 +125,13 @@ namespace FormsInstaller.Tests
         }
 
         [Fact]
-        public void DeleteFailuresKeepOrGiveTheirMessage()
+        public void DeleteFailuresGiveTheirMessage()
         {
-            Tools._lastMessage = "previous";
-            Assert.False(Tools.MyDeleteFile(Path.Combine(_temp, "missing"), "form.frm"));
-            Assert.Equal("previous", Tools._lastMessage);
-
             string missing = Path.Combine(_temp, "missing");
+            Tools._lastMessage = "previous";
+            Assert.False(Tools.MyDeleteFile(missing, "form.frm"));
+            Assert.Equal("Failed to delete file: " + missing + "\\form.frm (folder not found)", Tools._lastMessage);
+
             Assert.False(Tools.MyDeleteDir(missing));
             Assert.StartsWith("Failed to delete directory: '" + missing + "'", Tools._lastMessage);
         }
