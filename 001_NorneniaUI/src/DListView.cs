@@ -485,6 +485,8 @@ namespace Nornenia.UI
 				// The bold font must follow the new family and size. The old one is disposed first
 				// so it is not leaked.
 				_boldFont=new Font(base.Font.FontFamily,base.Font.Size,FontStyle.Bold);
+				// The row height follows the bold font, so the scroll size is recalculated.
+				this._updateScrollSize=true;
 				this.Invalidate();			
 			}
 		}

@@ -89,11 +89,16 @@ namespace Nornenia.UI
 			get { return _text; }
 			set
 			{
-				// Changing Text does not re-sort the owning collection. Only inserts and AddRange
-				// call Sort, and the collection's binary searches assume sorted text.
+				// Changing Text re-sorts the owning collection and its selection, as the
+				// collection's binary searches assume sorted text; during an update EndUpdate does.
 				if (_text != value)
 				{
 					_text = value;
+					if (_listView != null && !_listView.Updating)
+					{
+						_listView.Items.Sort();
+						_listView.SelectedItems.Sort();
+					}
 					// Text and Bold pass true to the redraw request, while check state, image and
 					// colour pass false.
 					if (_listView != null)
@@ -219,7 +224,7 @@ namespace Nornenia.UI
 			get
 			{
 				// The lookup goes through the owner's Items.IndexOf. When a sort order is set,
-				// that is a binary search by text, not by reference.
+				// that is a binary search by text, checked by reference.
 				if (_listView != null)
 					return _listView.Items.IndexOf(this);
 				else

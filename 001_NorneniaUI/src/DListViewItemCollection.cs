@@ -117,13 +117,13 @@ namespace Nornenia.UI
 		public int IndexOf(DListViewItem item)
 		{
 			// In sorted mode, the binary search assumes the list is still sorted under the current
-			// order. It matches by ToString text, so any item with equal text counts as a hit. A
-			// miss gives a negative number.
+			// order. It matches by ToString text, so a hit on another item with equal text falls
+			// back to a search by reference. A miss gives a negative number.
 			SortOrder sortOrder = _owner.SortOrder;
 			if (sortOrder == SortOrder.None)
 				return List.IndexOf(item);
-			else
-				return InnerList.BinarySearch(item, new DListViewItemSorter(_owner.SortOrder));
+			int index = InnerList.BinarySearch(item, new DListViewItemSorter(_owner.SortOrder));
+			return (index >= 0 && InnerList[index] != item) ? List.IndexOf(item) : index;
 		}
 
 		/// <summary>
@@ -154,7 +154,9 @@ namespace Nornenia.UI
 		/// <returns>The index of the new item added to the collection.</returns>
 		public int Add(DListViewItem item)
 		{
-			return List.Add(item);
+			// Outside an update a sorted insert moves the item, so its index is looked up again.
+			int index = List.Add(item);
+			return (_owner.SortOrder == SortOrder.None || _owner.Updating) ? index : IndexOf(item);
 		}
 
 		/// <summary>

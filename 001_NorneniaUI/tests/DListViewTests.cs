@@ -85,6 +85,29 @@ namespace Nornenia.UI.Tests
 		}
 
 		[Fact]
+		public void EqualTextsInASortedListKeepTheirOwnIndex()
+		{
+			var list = new InputList("x", "x") { SortOrder = SortOrder.Ascending };
+			Assert.Equal(0, list.Items[0].Index);
+			Assert.Equal(1, list.Items[1].Index);
+		}
+
+		[Fact]
+		public void RenamingAnItemKeepsASortedListAndItsSelectionSorted()
+		{
+			var list = new InputList("a", "b", "c") { SortOrder = SortOrder.Ascending, Multiselect = true };
+			DListViewItem a = list.Items[0];
+			list.ClickRow(0);
+			list.ClickRow(2, Keys.Control);
+			a.Text = "d";
+			Assert.Equal("b,c,d", Texts(list));
+			Assert.Equal(2, a.Index);
+			Assert.Same(a, list.Items["D"]);
+			list.ClickRow(1, Keys.Control);
+			Assert.Equal("d", list.Selected);
+		}
+
+		[Fact]
 		public void SortOrderChangeAndAddRangeSort()
 		{
 			var list = new InputList { SortOrder = SortOrder.Descending };
