@@ -211,9 +211,9 @@ namespace Nornenia.UI
                 finally
                 {
                     // The bitmap and memory DC are created on every paint and freed here each
-                    // time.
-                    Gdi32.DeleteObject(memoryBitmap);
+                    // time; the DC goes first, so the bitmap is no longer selected into it.
                     Gdi32.DeleteDC(memoryDeviceContext);
+                    Gdi32.DeleteObject(memoryBitmap);
                 }
             }
             finally

@@ -233,7 +233,7 @@ namespace Nornenia.UI
 		}
 
 		[Category("Appearance")]
-		[DefaultValue(16)]
+		[DefaultValue(1)]
 		public int CornerRadius
 		{
 			get
@@ -253,7 +253,7 @@ namespace Nornenia.UI
 		}
 
 		[Category("Appearance")]
-		[DefaultValue(3)]
+		[DefaultValue(1)]
 		public int BorderWidth
 		{
 			get
@@ -271,7 +271,7 @@ namespace Nornenia.UI
 		}
 
 		[Category("Appearance")]
-		[DefaultValue(typeof(Color), "SlateGray")]
+		[DefaultValue(typeof(Color), "0, 114, 206")]
 		public Color ActiveCaptionColor
 		{
 			get
@@ -610,7 +610,8 @@ namespace Nornenia.UI
 		{
 			get
 			{
-				return (FormBorderStyle == FormBorderStyle.Sizable || FormBorderStyle == FormBorderStyle.SizableToolWindow);
+				// The custom border sets FormBorderStyle to None, so the kept designer style is asked.
+				return (_defaultFormBorderStyle == FormBorderStyle.Sizable || _defaultFormBorderStyle == FormBorderStyle.SizableToolWindow);
 			}
 		}
 
@@ -636,6 +637,7 @@ namespace Nornenia.UI
 			}
 
 			_activatedCaptionButton = null;
+			UnhookMouseEvent();
 			m.Result = IntPtr.Zero;
 		}
 
@@ -705,8 +707,9 @@ namespace Nornenia.UI
 				}
 				finally
 				{
-					Gdi32.DeleteObject(memBitmap);
+					// The DC goes first, so the bitmap is no longer selected into it.
 					Gdi32.DeleteDC(memDC);
+					Gdi32.DeleteObject(memBitmap);
 				}
 			}
 			finally
@@ -904,10 +907,13 @@ namespace Nornenia.UI
 				_activatedCaptionButton.State = CaptionButtonState.Normal;
 				DrawCaptionButton(_activatedCaptionButton);
 
-				// The release sends the button's system command back through WndProc, so it passes
-				// through OnSysCommand and its size bookkeeping.
-				var msg = Message.Create(m.HWnd, (int)WindowMessages.WM_SYSCOMMAND, new IntPtr((int)_activatedCaptionButton.SysCommand), IntPtr.Zero);
-				WndProc(ref msg);
+				// A release on the pressed button sends its system command back through WndProc, so
+				// it passes through OnSysCommand and its size bookkeeping.
+				if (GetCaptionButtonAt(PointToWindow((int)m.LParam)) == _activatedCaptionButton)
+				{
+					var msg = Message.Create(m.HWnd, (int)WindowMessages.WM_SYSCOMMAND, new IntPtr((int)_activatedCaptionButton.SysCommand), IntPtr.Zero);
+					WndProc(ref msg);
+				}
 
 				m.Result = IntPtr.Zero;
 				_activatedCaptionButton = null;

@@ -79,6 +79,52 @@ namespace Nornenia.UI.Tests
 			}
 		}
 
+		internal class CommandForm : JobTests.FrameForm
+		{
+			public System.Collections.Generic.List<User32.SysCommand> Commands = new System.Collections.Generic.List<User32.SysCommand>();
+			protected override void OnSysCommand(ref Message m)
+			{
+				Commands.Add((User32.SysCommand)m.WParam.ToInt32());
+			}
+			public void Mouse(WindowMessages msg, Point pt)
+			{
+				Send(msg, IntPtr.Zero, new IntPtr((Bounds.Y + pt.Y) << 16 | (Bounds.X + pt.X)));
+			}
+		}
+
+		[Fact]
+		public void CaptionButtonsHoverUntilTheMouseLeavesAndRunOnlyWhenReleasedOnThem()
+		{
+			using (var form = new CommandForm { Size = new Size(300, 200) })
+			using (var bmp = new Bitmap(300, 200))
+			using (var g = Graphics.FromImage(bmp))
+			{
+				form.Show();
+				typeof(NorneniaForm).GetMethod("PaintNonClientArea", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { g });
+				CaptionButton close = Buttons(form)[0];
+				Point onClose = new Point(close.Bounds.X + 2, close.Bounds.Y + 2), onCaption = new Point(150, 10);
+				var tracking = typeof(NorneniaForm).GetField("_trackingMouse", BindingFlags.NonPublic | BindingFlags.Instance);
+
+				form.Mouse(WindowMessages.WM_NCMOUSEMOVE, onClose);
+				Assert.Equal(CaptionButtonState.Hover, close.State);
+				form.Mouse(WindowMessages.WM_NCMOUSELEAVE, onCaption);
+				Assert.Equal(CaptionButtonState.Normal, close.State);
+				Assert.False((bool)tracking.GetValue(form));
+
+				form.Mouse(WindowMessages.WM_NCMOUSEMOVE, onClose);
+				form.Mouse(WindowMessages.WM_NCLBUTTONDOWN, onClose);
+				Assert.Equal(CaptionButtonState.Active, close.State);
+				form.Mouse(WindowMessages.WM_NCMOUSEMOVE, onCaption);
+				form.Mouse(WindowMessages.WM_NCLBUTTONUP, onCaption);
+				Assert.Empty(form.Commands);
+
+				form.Mouse(WindowMessages.WM_NCMOUSEMOVE, onClose);
+				form.Mouse(WindowMessages.WM_NCLBUTTONDOWN, onClose);
+				form.Mouse(WindowMessages.WM_NCLBUTTONUP, onClose);
+				Assert.Equal(User32.SysCommand.SC_CLOSE, Assert.Single(form.Commands));
+			}
+		}
+
 		[Fact]
 		public void HiddenBoxesLeaveTheirCaptionSlots()
 		{
