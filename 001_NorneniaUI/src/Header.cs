@@ -214,13 +214,13 @@ namespace Nornenia.UI {
         /// <summary>
         /// Indicates how large (diameter) the corners of this header are.
         /// </summary>
-        [DefaultValue(4)]
+        [DefaultValue(1)]
         public int ArcRadius {
             get { return _arcRadius; }
             set {
                 if (value != _arcRadius) {
                     _arcRadius = value;
-                    CreateOutlinePath();
+                    CreateOutlinePath().Dispose();
                     Invalidate();
                 }
             }
@@ -264,7 +264,7 @@ namespace Nornenia.UI {
             set {
                 if (value != _leftWidth) {
                     _leftWidth = value;
-                    CreateOutlinePath();
+                    CreateOutlinePath().Dispose();
                     Invalidate();
                 }
             }

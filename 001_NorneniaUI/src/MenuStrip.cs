@@ -173,10 +173,11 @@ namespace Nornenia.UI
 			Graphics g = e.Graphics;
 			Rectangle rect = ClientRectangle;
 
-			// Both brushes are built once, over the client rectangle at first paint. Later resizes
-			// reuse those gradient bounds, and the colour setters only recolour them.
-			if (_normalBrush==null && _highlightBrush==null)
+			// Both brushes are built over the client rectangle at first paint and again when its
+			// size changes; the colour setters only recolour them.
+			if (_normalBrush==null || _normalBrush.Rectangle!=(RectangleF)rect)
 			{
+				if (_normalBrush!=null) { _normalBrush.Dispose (); _highlightBrush.Dispose (); }
 				Blend blend = new Blend();
 				// Factors are relative to the end colour: the start colour at the top, full end
 				// colour at 30% height, the start colour again at 70%, and halfway at the bottom.

@@ -70,6 +70,8 @@ namespace Nornenia.UI {
                     _boundsPath.Dispose();
                 if (_pen != null)
                     _pen.Dispose();
+                if (_brush != null)
+                    _brush.Dispose();
                 if (_stringFormat != null)
                     _stringFormat.Dispose();
                 if (_font != null)
@@ -336,7 +338,7 @@ namespace Nornenia.UI {
         #endregion
 
         #region Public Properties
-        [DefaultValue(CheckBoxSize)]
+        [DefaultValue(1)]
         public int CornerRadius {
             get { return _cornerRadius; }
             set {
@@ -395,9 +397,11 @@ namespace Nornenia.UI {
             get { return _font; }
             set {
                 // Compared by reference, so assigning an equal but distinct Font object still
-                // counts as a change.
+                // counts as a change. A copy of the caller's font is kept, as in the constructor,
+                // and the copy it replaces is released.
                 if ((object)_font != (object)value) {
-                    _font = value;
+                    _font.Dispose();
+                    _font = (Font)value.Clone();
                     RecalculateBounds();
                     ResetGradients(true);
                     Invalidate();

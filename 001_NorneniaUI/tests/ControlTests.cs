@@ -71,6 +71,35 @@ namespace Nornenia.UI.Tests
 		}
 
 		[Fact]
+		public void DesignerDefaultsAreTheStartingValues()
+		{
+			using (var box = new NorneniaGroupBox())
+			using (var header = new Header())
+			{
+				PropertyDescriptor radius = TypeDescriptor.GetProperties(box)["CornerRadius"];
+				Assert.False(radius.ShouldSerializeValue(box));
+				box.CornerRadius = 12;
+				Assert.True(radius.ShouldSerializeValue(box));
+				PropertyDescriptor arc = TypeDescriptor.GetProperties(header)["ArcRadius"];
+				Assert.False(arc.ShouldSerializeValue(header));
+				header.ArcRadius = 4;
+				Assert.True(arc.ShouldSerializeValue(header));
+			}
+		}
+
+		[Fact]
+		public void GroupBoxLeavesTheCallersLabelFontUndisposed()
+		{
+			var font = new Font(FontFamily.GenericSansSerif, 9);
+			using (var box = new NorneniaGroupBox { Text = "Options" })
+			{
+				box.LabelFont = font;
+				Assert.Equal(font, box.LabelFont);
+			}
+			Assert.True(font.GetHeight() > 0);
+		}
+
+		[Fact]
 		public void ColumnTextSkipsMissingAndNonIntegerEntries()
 		{
 			using (var list = new CustomListView { View = View.Details })
