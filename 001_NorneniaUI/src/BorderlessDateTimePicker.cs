@@ -59,11 +59,11 @@ namespace Nornenia.UI
             // Only the sunken client edge is cleared; every other extended style bit is written
             // back unchanged.
             originalWindowStyle&= (~WS_EX_CLIENTEDGE);
-            SetWindowLong(Handle, GWL_EXSTYLE, (Int32)originalWindowStyle);
+            SetWindowLong(Handle, GWL_EXSTYLE, originalWindowStyle);
             // SWP_FRAMECHANGED makes Windows recompute the non-client area so the removed edge
             // takes effect now. NOMOVE, NOSIZE and the z-order flags keep position, size and
             // stacking as they are, which is why the coordinates are all zero.
-            SetWindowPos(Handle, IntPtr.Zero, 0, 0, 0, 0, (Int32) (SWP_NOMOVE | SWP_NOSIZE | SWP_NOZORDER | SWP_NOOWNERZORDER | SWP_FRAMECHANGED));
+            SetWindowPos(Handle, IntPtr.Zero, 0, 0, 0, 0, SWP_NOMOVE | SWP_NOSIZE | SWP_NOZORDER | SWP_NOOWNERZORDER | SWP_FRAMECHANGED);
         }
     }
 }

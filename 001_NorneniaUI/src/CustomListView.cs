@@ -96,7 +96,7 @@ namespace Nornenia.UI
 			{
 				int v;
 
-				if( ndx<values.Length && int.TryParse(values[ndx],out v)==true )
+				if( ndx<values.Length && int.TryParse(values[ndx],out v) )
 				{
 					if( CustomProperties.ColumnWidths.Equals(cp) ) {
 						this.Columns[ndx].Width=v;

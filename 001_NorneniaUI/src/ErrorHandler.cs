@@ -26,14 +26,13 @@ namespace Nornenia.UI
 
 			// The multiline TextBox needs Environment.NewLine to break lines, so bare LF
 			// characters in the message and details are rewritten.
-			string NEWLINE = new string('\n', 1);
 
 			// Change 'computer '.'' to 'computer 'COMPUTERNAME''
 			string orig = "computer '.'";
 			string repl = "computer '" + Environment.MachineName + "'";
-			textBoxMessage.Text = exc.Message.Replace(orig, repl).Replace(NEWLINE, Environment.NewLine);
+			textBoxMessage.Text = exc.Message.Replace(orig, repl).Replace("\n", Environment.NewLine);
 
-			textBoxBody.Text = exc.ToString().Replace(NEWLINE, Environment.NewLine);
+			textBoxBody.Text = exc.ToString().Replace("\n", Environment.NewLine);
 			// Locks the dialog at its designed size. Checking the details box lifts the maximum.
 			MaximumSize = MinimumSize = Size;
 			buttonClose.Select();
@@ -43,10 +42,8 @@ namespace Nornenia.UI
 		{
 			InitializeComponent();
 
-			string NEWLINE = new string('\n', 1);
-
 			textBoxMessage.Text = msg;
-			textBoxBody.Text = exc.ToString().Replace(NEWLINE, Environment.NewLine);
+			textBoxBody.Text = exc.ToString().Replace("\n", Environment.NewLine);
 			MaximumSize = MinimumSize = Size;
 			Text = caption;
 			buttonClose.Select();

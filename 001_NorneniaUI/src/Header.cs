@@ -153,7 +153,7 @@ namespace Nornenia.UI {
             set {
                 // The previous font is disposed when replaced, so a font passed in becomes owned
                 // by this control and must not be shared.
-                if ((object)value != (object)_captionFont) {
+                if (value != _captionFont) {
                     if (_captionFont != null) {
                         _captionFont.Dispose();
                         _captionFont = null;

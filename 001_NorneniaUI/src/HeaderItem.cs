@@ -18,7 +18,7 @@ namespace Nornenia.UI {
 
         #endregion
         #region Constructors
-        public HeaderItem() : this((string)null) { }
+        public HeaderItem() : this(null) { }
         public HeaderItem(string text) {
             _text = text;
         }

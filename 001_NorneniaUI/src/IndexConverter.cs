@@ -39,7 +39,7 @@ namespace Nornenia.UI
 					}
 					catch 
 					{
-						return - 1;
+						return -1;
 					}
 				}
 				else

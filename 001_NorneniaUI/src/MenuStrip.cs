@@ -175,7 +175,7 @@ namespace Nornenia.UI
 
 			// Both brushes are built over the client rectangle at first paint and again when its
 			// size changes; the colour setters only recolour them.
-			if (_normalBrush==null || _normalBrush.Rectangle!=(RectangleF)rect)
+			if (_normalBrush==null || _normalBrush.Rectangle!=rect)
 			{
 				if (_normalBrush!=null) { _normalBrush.Dispose (); _highlightBrush.Dispose (); }
 				Blend blend = new Blend();

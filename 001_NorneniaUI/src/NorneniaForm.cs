@@ -46,7 +46,6 @@ namespace Nornenia.UI
 			_mainForm = mainForm;
 			UpdateCaptionHeight();
 			var asm = typeof(NorneniaForm).Assembly;
-			var allresources = asm.GetManifestResourceNames();
 
 			// Array order fixes each button's role and its place from the right: 0 close, 1
 			// maximize, 2 restore, 3 minimize.
@@ -646,8 +645,7 @@ namespace Nornenia.UI
 			IntPtr hWnd = m.HWnd;
 			IntPtr hRgn = m.WParam;
 
-			User32.RECT rc;
-			rc = new User32.RECT();
+			User32.RECT rc = new User32.RECT();
 
 			if (!User32.GetWindowRect(hWnd, ref rc))
 			return;
@@ -794,10 +792,9 @@ namespace Nornenia.UI
 		protected virtual void OnNcMouseMove(ref Message m)
 		{
             Point pt = PointToWindow((int)m.LParam);
-            CaptionButton button = null;
             CaptionButton hoverButton = GetCaptionButtonByState(CaptionButtonState.Hover, CaptionButtonState.Active);
 
-            button = GetCaptionButtonAt(pt);
+            CaptionButton button = GetCaptionButtonAt(pt);
 
             if (button != null)
             {
@@ -809,11 +806,8 @@ namespace Nornenia.UI
                 }
                 else if (button != hoverButton)
                 {
-                    if (button != null)
-                    {
-                        button.State = CaptionButtonState.Hover;
-                        DrawCaptionButton(button);
-                    }
+                    button.State = CaptionButtonState.Hover;
+                    DrawCaptionButton(button);
 
                     if (hoverButton != null)
                     {
@@ -985,7 +979,6 @@ namespace Nornenia.UI
 			// Caption Background
 			using (SolidBrush captionBrush = new SolidBrush(captionColor))
 			{
-				Color bottomColor = Utils.AdjustColor(captionColor, 0);
 				g.FillRectangle(captionBrush, captionRect);
 			}
 
@@ -1066,7 +1059,7 @@ namespace Nornenia.UI
 				}
 			}
 
-			using (Pen pen = new Pen(Utils.AdjustColor(Color.FromArgb(150, 150, 150), 0), 1))
+			using (Pen pen = new Pen(Color.FromArgb(150, 150, 150), 1))
 			{
 				pen.Alignment = PenAlignment.Inset;
 				g.DrawRectangle(pen, 0, 0, Bounds.Width - 1, Bounds.Height - 1);

@@ -318,7 +318,7 @@ namespace Nornenia.UI {
         private void RecalculateBounds() {
             // The border path is four quarter-arcs joined into a rounded rectangle. Its top is
             // lowered by half the title font height so the title sits across the top edge.
-            int diameter = (int)(_cornerRadius << 1);
+            int diameter = _cornerRadius << 1;
             int labelHeight = (Text != null && Text.Length > 0) ? LabelFont.Height >> 1 : 0;
 
             Rectangle bounds = ClientRectangle;
@@ -399,7 +399,7 @@ namespace Nornenia.UI {
                 // Compared by reference, so assigning an equal but distinct Font object still
                 // counts as a change. A copy of the caller's font is kept, as in the constructor,
                 // and the copy it replaces is released.
-                if ((object)_font != (object)value) {
+                if (_font != value) {
                     _font.Dispose();
                     _font = (Font)value.Clone();
                     RecalculateBounds();

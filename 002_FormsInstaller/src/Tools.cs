@@ -173,8 +173,7 @@ namespace FormsInstaller
                     }
                     // Returns null rather than an empty string when the value has not been set,
                     // but an empty string on a missing key or an exception.
-                    var formServer1 = (string)norneniaKey.GetValue("FormServer1");
-                    return formServer1;
+                    return (string)norneniaKey.GetValue("FormServer1");
                 }
             }
             catch (Exception ex)
@@ -195,8 +194,7 @@ namespace FormsInstaller
                         Trace.WriteLine("NORNENIA registry keys not found");
                         return "";
                     }
-                    var formServer2 = (string)norneniaKey.GetValue("FormServer2");
-                    return formServer2;
+                    return (string)norneniaKey.GetValue("FormServer2");
                 }
             }
             catch (Exception ex)
