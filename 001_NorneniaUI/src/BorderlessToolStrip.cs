@@ -40,8 +40,7 @@ namespace Nornenia.UI
         /// <param name="m">Messages.</param>
         protected override void WndProc(ref Message m)
         {
-            // WM_NCCALCSIZE
-            if (m.Msg == 0x83)
+            if (m.Msg == (int)WindowMessages.WM_NCCALCSIZE)
             {
                 // OnNcCalcSize always sets Result to zero, so the base handler never sees
                 // WM_NCCALCSIZE.
@@ -51,8 +50,7 @@ namespace Nornenia.UI
                     return;
             }
 
-            // WM_NCPAINT
-            if (m.Msg == 0x85)
+            if (m.Msg == (int)WindowMessages.WM_NCPAINT)
             {
                 // OnNcPaint sets Result to zero in a finally block, so WM_NCPAINT returns here on
                 // every path and the base never paints its own border.

@@ -809,7 +809,7 @@ namespace Nornenia.UI
 					{
 						// Unchecked draws image 0, Indeterminate image 1, and anything else image
 						// 2.
-						int imgNr=(int)item.CheckState==0 ? 0 : item.CheckState==CheckState.Indeterminate ? 1 : 2;
+						int imgNr=item.CheckState==CheckState.Unchecked ? 0 : item.CheckState==CheckState.Indeterminate ? 1 : 2;
 
 						//draw checkbox
 						DrawImage(g,this._checkBoxImages[imgNr],new Rectangle(new Point(left,top + (this._itemHeight-this._checkBoxImages[imgNr].Height)/2),this._checkBoxImages[imgNr].Size));

@@ -12,7 +12,7 @@ namespace Nornenia.UI
 	{
 		/// <summary>
 		/// Command id of the Classic View menu entry; ToggleCustomBorder checks the item by the
-		/// same value 32.
+		/// same id.
 		/// </summary>
 		private const int SC_CLASSICVIEW = 32;
 
@@ -621,7 +621,7 @@ namespace Nornenia.UI
 			const int MF_UNCHECKED = 0x00000000;
 			var hMenu = User32.GetSystemMenu(Handle, false);
 			// The check mark follows the new state: checked when the custom border is off.
-			User32.CheckMenuItem(hMenu, 32, (User32.MenuFlags)(MF_UNCHECKED | ((_customBorder ? MF_UNCHECKED : MF_CHECKED))));
+			User32.CheckMenuItem(hMenu, SC_CLASSICVIEW, (User32.MenuFlags)(MF_UNCHECKED | ((_customBorder ? MF_UNCHECKED : MF_CHECKED))));
 		}
 
 		protected virtual void OnNcMouseLeave(ref Message m)
