@@ -125,15 +125,15 @@ namespace Nornenia.UI
         protected virtual void OnNcPaint(ref Message m)
         {
             // Get our handles.
-            IntPtr windowDeviceContext = m.HWnd;
+            IntPtr windowHandle = m.HWnd;
             // wParam carries the update region handle. A value of 1 means the whole window frame.
-            IntPtr pRegion1 = m.WParam;
+            IntPtr regionHandle = m.WParam;
 
             // Get the window rect. This forms the full dimensions of the actual window.
             User32.RECT winRect = new User32.RECT();
 
             // Return early if we don't have a valid window.
-            if (!User32.GetWindowRect(windowDeviceContext, ref winRect))
+            if (!User32.GetWindowRect(windowHandle, ref winRect))
                 return;
 
             // Find the full size of the window.
@@ -158,8 +158,8 @@ namespace Nornenia.UI
             try
             {
                 //a region of 1 stands for the entire window region
-                if (pRegion1 != (IntPtr)1)
-                    region = Region.FromHrgn(pRegion1);
+                if (regionHandle != (IntPtr)1)
+                    region = Region.FromHrgn(regionHandle);
 
                 // Paint into an offscreen copy of the window.
                 IntPtr memoryDeviceContext = Gdi32.CreateCompatibleDC(hdc);
@@ -221,7 +221,7 @@ namespace Nornenia.UI
 
                 //cleanup
                 if (hdc != IntPtr.Zero)
-                    User32.ReleaseDC(windowDeviceContext, hdc);
+                    User32.ReleaseDC(windowHandle, hdc);
 
                 // This is null when wParam was 1, because no region was wrapped then.
                 if (region != null)

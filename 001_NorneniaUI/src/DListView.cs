@@ -166,15 +166,15 @@ namespace Nornenia.UI
 
 			// The resource names must match the embedded bitmaps. If one is missing the stream is
 			// null and Image.FromStream throws.
-			Assembly ass=Assembly.GetAssembly(typeof(DListView));
-			Stream str=ass.GetManifestResourceStream("Nornenia.UI.DListView.Images.unchecked.bmp");
+			Assembly assembly=Assembly.GetAssembly(typeof(DListView));
+			Stream stream=assembly.GetManifestResourceStream("Nornenia.UI.DListView.Images.unchecked.bmp");
 			// Index 0 is unchecked, 1 is indeterminate and 2 is checked, matching imgNr in
 			// OnPaint. Layout measures image 0 only, so all three should be the same size.
-			_checkBoxImages[0]=Image.FromStream(str);
-			str=ass.GetManifestResourceStream("Nornenia.UI.DListView.Images.indeterminate.bmp");
-			_checkBoxImages[1]=Image.FromStream(str);
-			str=ass.GetManifestResourceStream("Nornenia.UI.DListView.Images.checked.bmp");
-			_checkBoxImages[2]=Image.FromStream(str);
+			_checkBoxImages[0]=Image.FromStream(stream);
+			stream=assembly.GetManifestResourceStream("Nornenia.UI.DListView.Images.indeterminate.bmp");
+			_checkBoxImages[1]=Image.FromStream(stream);
+			stream=assembly.GetManifestResourceStream("Nornenia.UI.DListView.Images.checked.bmp");
+			_checkBoxImages[2]=Image.FromStream(stream);
 		}
 		#endregion
 

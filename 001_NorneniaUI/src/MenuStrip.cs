@@ -15,10 +15,10 @@ namespace Nornenia.UI
 	{
 		private Container components = null;
 		private MenuStripItemCollection _items;
-		private Color _nc1 = Color.FromArgb (232, 228, 220);
-		private Color _nc2 = Color.FromArgb (212, 208, 200);
-		private Color _hc1 = Color.FromArgb (138, 159, 188);
-		private Color _hc2 = Color.FromArgb (108, 129, 158);
+		private Color _normalColor1 = Color.FromArgb (232, 228, 220);
+		private Color _normalColor2 = Color.FromArgb (212, 208, 200);
+		private Color _highlightColor1 = Color.FromArgb (138, 159, 188);
+		private Color _highlightColor2 = Color.FromArgb (108, 129, 158);
 		private LinearGradientBrush _normalBrush,_highlightBrush;
 		private StringFormat _stringFormat;
 		private int _highlightedIndex = -1;
@@ -84,18 +84,18 @@ namespace Nornenia.UI
 		{
 			get 
 			{
-				return _nc1;
+				return _normalColor1;
 			}
 			set
 			{
-				if (_nc1 != value)
+				if (_normalColor1 != value)
 				{
-					_nc1 = value;
+					_normalColor1 = value;
 					// Before the first paint there is no brush, so a new colour only takes effect
 					// when OnPaint creates the brush.
 					if (_normalBrush!=null)
 					{
-						_normalBrush.LinearColors = new Color[]{_nc1, _nc2};
+						_normalBrush.LinearColors = new Color[]{_normalColor1, _normalColor2};
 						Invalidate ();
 					}
 				}
@@ -107,16 +107,16 @@ namespace Nornenia.UI
 		{
 			get 
 			{
-				return _nc2;
+				return _normalColor2;
 			}
 			set
 			{
-				if (_nc2 != value)
+				if (_normalColor2 != value)
 				{
-					_nc2 = value;
+					_normalColor2 = value;
 					if (_normalBrush!=null)
 					{
-						_normalBrush.LinearColors = new Color[]{_nc1, _nc2};
+						_normalBrush.LinearColors = new Color[]{_normalColor1, _normalColor2};
 						Invalidate ();
 					}
 				}
@@ -128,17 +128,17 @@ namespace Nornenia.UI
 		{
 			get 
 			{
-				return _hc1;
+				return _highlightColor1;
 			}
 
 			set
 			{
-				if (_hc1 != value)
+				if (_highlightColor1 != value)
 				{
-					_hc1 = value;
+					_highlightColor1 = value;
 					if (_highlightBrush!=null)
 					{
-						_highlightBrush.LinearColors = new Color[]{_hc1, _hc2};
+						_highlightBrush.LinearColors = new Color[]{_highlightColor1, _highlightColor2};
 						Invalidate ();
 					}
 				}
@@ -150,16 +150,16 @@ namespace Nornenia.UI
 		{
 			get 
 			{
-				return _hc2;
+				return _highlightColor2;
 			}
 			set
 			{
-				if (_hc2 != value)
+				if (_highlightColor2 != value)
 				{
-					_hc2 = value;
+					_highlightColor2 = value;
 					if (_highlightBrush!=null)
 					{
-						_highlightBrush.LinearColors = new Color[]{_hc1, _hc2};
+						_highlightBrush.LinearColors = new Color[]{_highlightColor1, _highlightColor2};
 						Invalidate ();
 					}
 				}
@@ -184,11 +184,11 @@ namespace Nornenia.UI
 				blend.Positions = new float[]{0f, .3f, .7f, 1f};
 				blend.Factors = new float[]{0f, 1f, 0f, .5f};
 				
-				_normalBrush = new LinearGradientBrush (rect, _nc1, _nc2, LinearGradientMode.Vertical);
+				_normalBrush = new LinearGradientBrush (rect, _normalColor1, _normalColor2, LinearGradientMode.Vertical);
 				_normalBrush.Blend = blend;
 
 
-				_highlightBrush = new LinearGradientBrush (rect, _hc1, _hc2, LinearGradientMode.Vertical);
+				_highlightBrush = new LinearGradientBrush (rect, _highlightColor1, _highlightColor2, LinearGradientMode.Vertical);
 				_highlightBrush.Blend = blend;
 			}
 
@@ -244,7 +244,7 @@ namespace Nornenia.UI
 			}
 			if (_highlightedIndex>=0)
 			{
-				_highlightedIndex =- 1;
+				_highlightedIndex = -1;
 				Invalidate ();
 			}
 		}

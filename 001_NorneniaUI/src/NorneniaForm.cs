@@ -450,9 +450,9 @@ namespace Nornenia.UI
 				hDC = User32.GetWindowDC(this.Handle);
 				if (hDC != IntPtr.Zero)
 				{
-					using (Graphics g2 = Graphics.FromHdc(hDC))
+					using (Graphics g = Graphics.FromHdc(hDC))
 					{
-						CaptionButton.Draw(g2, button);
+						CaptionButton.Draw(g, button);
 					}
 				}
 			}
@@ -683,9 +683,9 @@ namespace Nornenia.UI
 					Gdi32.SelectObject(memDC, memBitmap);
 					Gdi32.BitBlt(memDC, 0, 0, windowRect.Width, windowRect.Height, hDC, 0, 0, Gdi32.BitBltRop.SRCCOPY);
 
-					using (Graphics g2 = Graphics.FromHdc(memDC))
+					using (Graphics g = Graphics.FromHdc(memDC))
 					{
-						using (Region region2 = new Region(windowRect))
+						using (Region clipRegion = new Region(windowRect))
 						{
 						    // The client rectangle is cut out of the clip so painting only touches
 						    // the caption and border that OnNcCalcSize reserved.
@@ -694,10 +694,10 @@ namespace Nornenia.UI
 						                                         windowRect.Y + _captionHeight,
 						                                         windowRect.Width - (_borderWidth << 1),
 						                                         windowRect.Height - _borderWidth - _captionHeight);
-						    region2.Exclude(clientRect);
+						    clipRegion.Exclude(clientRect);
 
-						    g2.Clip = region2;
-						    PaintNonClientArea(g2);
+						    g.Clip = clipRegion;
+						    PaintNonClientArea(g);
 						}
 					}
 
@@ -992,12 +992,12 @@ namespace Nornenia.UI
 
 				if (b.Visible)
 				{
-					var step = b.Appearance.ImageNormal;
+					var image = b.Appearance.ImageNormal;
 
-					var width = step.Width;
+					var width = image.Width;
 					rightPosition -= width;
 
-					var height = step.Height;
+					var height = image.Height;
 					// Button images are centred in the caption, one pixel lower.
 					var y = 1 + ((_captionHeight - height) >> 1);
 

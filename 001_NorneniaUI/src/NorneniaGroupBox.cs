@@ -28,8 +28,8 @@ namespace Nornenia.UI {
         private HorizontalAlignment _textAlign;
         private StringFormat _stringFormat;
         private Rectangle _labelRect = Rectangle.Empty;
-        private Font _font;
-        private Color _foreColor;
+        private Font _labelFont;
+        private Color _labelColor;
         private GraphicsPath _boundsPath = new GraphicsPath();
         private LinearGradientBrush _gradient = null;
         private bool _checked = true;
@@ -56,8 +56,8 @@ namespace Nornenia.UI {
             _pen = new Pen(Color.Black);
             // A cloned copy is kept so the label font survives independently of Font; Dispose
             // releases this copy.
-            _font = (Font)Font.Clone();
-            _foreColor = ForeColor;
+            _labelFont = (Font)Font.Clone();
+            _labelColor = ForeColor;
         }
         #endregion
 
@@ -74,8 +74,8 @@ namespace Nornenia.UI {
                     _brush.Dispose();
                 if (_stringFormat != null)
                     _stringFormat.Dispose();
-                if (_font != null)
-                    _font.Dispose();
+                if (_labelFont != null)
+                    _labelFont.Dispose();
                 if (_gradient != null)
                     _gradient.Dispose();
                 if (_checkBoxGradient != null)
@@ -187,18 +187,18 @@ namespace Nornenia.UI {
                     int x = 0;
                     // Keeps the title at least 10 pixels from the edge, or a full corner radius
                     // when that is larger.
-                    int margin2 = Math.Max(10, _cornerRadius);
+                    int edgeMargin = Math.Max(10, _cornerRadius);
                     switch (_textAlign) {
                         case HorizontalAlignment.Left:
-                            x = r.X + margin2;
+                            x = r.X + edgeMargin;
                             break;
                         case HorizontalAlignment.Right:
-                            x = r.Right - margin2 - textSize.Width;
+                            x = r.Right - edgeMargin - textSize.Width;
                             break;
                         case HorizontalAlignment.Center:
                             // For Center, half the space left over in the available width is added
                             // to the margin.
-                            x = margin2 + r.X + ((w - textSize.Width) >> 1);
+                            x = edgeMargin + r.X + ((w - textSize.Width) >> 1);
                             break;
                     }
                     // The label starts after the check box margin, so the text rectangle excludes
@@ -394,14 +394,14 @@ namespace Nornenia.UI {
         }
 
         public Font LabelFont {
-            get { return _font; }
+            get { return _labelFont; }
             set {
                 // Compared by reference, so assigning an equal but distinct Font object still
                 // counts as a change. A copy of the caller's font is kept, as in the constructor,
                 // and the copy it replaces is released.
-                if (_font != value) {
-                    _font.Dispose();
-                    _font = (Font)value.Clone();
+                if (_labelFont != value) {
+                    _labelFont.Dispose();
+                    _labelFont = (Font)value.Clone();
                     RecalculateBounds();
                     ResetGradients(true);
                     Invalidate();
@@ -410,10 +410,10 @@ namespace Nornenia.UI {
         }
 
         public Color LabelColor {
-            get { return _foreColor; }
+            get { return _labelColor; }
             set {
-                if (_foreColor != value) {
-                    _foreColor = value;
+                if (_labelColor != value) {
+                    _labelColor = value;
                     Invalidate();
                 }
             }
